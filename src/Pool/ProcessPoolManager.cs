@@ -1,7 +1,7 @@
 namespace VALRELIO.Workflow.ProcessRepositoryEngines.Pool
 {
     /// <summary>
-    /// Lazily creates the shared pool on first use. The null check takes no lock.
+    /// Lazily creates the shared pool on first use; concurrent first uses get the same instance.
     /// </summary>
     public static class ProcessPoolManager
     {
@@ -10,7 +10,7 @@ namespace VALRELIO.Workflow.ProcessRepositoryEngines.Pool
         {
             get
             {
-                if (_pool == null) _pool = new ProcessPool();
+                if (_pool == null) System.Threading.Interlocked.CompareExchange(ref _pool, new ProcessPool(), null);
                 return _pool;
             }
         }
