@@ -39,7 +39,7 @@ namespace VALRELIO.Workflow.ProcessRepositoryEngines.Actions
             int row = DataAccess.ExecuteNonQuery(sql, new DataParameter[] { CreateStringParameter("F_PROCESS_CODE", ProcessCode) });
             if (row == 0)
             {
-                throw new VALRELIOProcessRepositoryEngineException("000002$UPDATE_PROCESS_STATE_FAILED", ProcessCode, ProcessVersion);
+                throw new VALRELIOProcessRepositoryEngineException(ProcessRepositoryEngineErrorCode.UPDATE_PROCESS_STATE_FAILED, ProcessCode, ProcessVersion);
             }
 
             tpl = "UPDATE T_WF_PROCESS SET F_STATUS='{0}', F_DEPLOY_TIME=Now() WHERE F_PROCESS_CODE=:F_PROCESS_CODE AND (F_STATUS='{1}' OR F_STATUS='{2}' OR F_STATUS='{3}')";
@@ -47,7 +47,7 @@ namespace VALRELIO.Workflow.ProcessRepositoryEngines.Actions
             row = DataAccess.ExecuteNonQuery(sql, new DataParameter[] { CreateStringParameter("F_PROCESS_CODE", ProcessCode) });
             if (row == 0)
             {
-                throw new VALRELIOProcessRepositoryEngineException("000002$UPDATE_PROCESS_STATE_FAILED", ProcessCode, ProcessVersion);
+                throw new VALRELIOProcessRepositoryEngineException(ProcessRepositoryEngineErrorCode.UPDATE_PROCESS_STATE_FAILED, ProcessCode, ProcessVersion);
             }
         }
 
@@ -125,7 +125,7 @@ namespace VALRELIO.Workflow.ProcessRepositoryEngines.Actions
             // A null or empty result means the process is valid.
             if (result == null || result.Count == 0) return;
 
-            throw new VALRELIOProcessRepositoryEngineException("000003$ERROR_IN_PROCESS", Process.Name, result.ToShortString());
+            throw new VALRELIOProcessRepositoryEngineException(ProcessRepositoryEngineErrorCode.ERROR_IN_PROCESS, Process.Name, result.ToShortString());
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace VALRELIO.Workflow.ProcessRepositoryEngines.Actions
             DataRow row = set.Tables[0].Rows[0];
             DataColumn column = set.Tables[0].Columns[0];
             string ver = row[column.ColumnName].ToString();
-            if (string.IsNullOrEmpty(ver)) throw new VALRELIOProcessRepositoryEngineException("000004$VERSION_NULL");
+            if (string.IsNullOrEmpty(ver)) throw new VALRELIOProcessRepositoryEngineException(ProcessRepositoryEngineErrorCode.VERSION_NULL);
 
             return int.Parse(ver);
         }

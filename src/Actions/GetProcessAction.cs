@@ -46,7 +46,7 @@ namespace VALRELIO.Workflow.ProcessRepositoryEngines.Actions
             string ver = row[column.ColumnName].ToString();
             if (string.IsNullOrEmpty(ver))
             {
-                throw new VALRELIOProcessRepositoryEngineException("000002$UPDATE_PROCESS_STATE_FAILED", ProcessCode, ProcessVersion);
+                throw new VALRELIOProcessRepositoryEngineException(ProcessRepositoryEngineErrorCode.UPDATE_PROCESS_STATE_FAILED, ProcessCode, ProcessVersion);
             }
 
             return int.Parse(ver);
@@ -70,7 +70,7 @@ namespace VALRELIO.Workflow.ProcessRepositoryEngines.Actions
 
             if (process == null)
             {
-                throw new VALRELIOProcessRepositoryEngineException("000002$UPDATE_PROCESS_STATE_FAILED", ProcessCode, ProcessVersion);
+                throw new VALRELIOProcessRepositoryEngineException(ProcessRepositoryEngineErrorCode.UPDATE_PROCESS_STATE_FAILED, ProcessCode, ProcessVersion);
             }
 
             Process = process;

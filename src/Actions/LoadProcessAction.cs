@@ -44,7 +44,7 @@ namespace VALRELIO.Workflow.ProcessRepositoryEngines.Actions
 
             if (set.Tables[0].Rows.Count == 0)
             {
-                throw new VALRELIOProcessRepositoryEngineException("000002$UPDATE_PROCESS_STATE_FAILED", ProcessCode, ProcessVersion);
+                throw new VALRELIOProcessRepositoryEngineException(ProcessRepositoryEngineErrorCode.UPDATE_PROCESS_STATE_FAILED, ProcessCode, ProcessVersion);
             }
             DataRow row = set.Tables[0].Rows[0];
             DataColumn column = set.Tables[0].Columns[0];
@@ -64,7 +64,7 @@ namespace VALRELIO.Workflow.ProcessRepositoryEngines.Actions
 
             if (set.Tables[0].Rows.Count == 0)
             {
-                throw new VALRELIOProcessRepositoryEngineException("000002$UPDATE_PROCESS_STATE_FAILED", ProcessCode, ProcessVersion);
+                throw new VALRELIOProcessRepositoryEngineException(ProcessRepositoryEngineErrorCode.UPDATE_PROCESS_STATE_FAILED, ProcessCode, ProcessVersion);
             }
             DataRow row = set.Tables[0].Rows[0];
             DataColumn column = set.Tables[0].Columns[0];
@@ -122,7 +122,7 @@ namespace VALRELIO.Workflow.ProcessRepositoryEngines.Actions
             string ver = row[column.ColumnName].ToString();
             if (string.IsNullOrEmpty(ver))
             {
-                throw new VALRELIOProcessRepositoryEngineException("000002$UPDATE_PROCESS_STATE_FAILED", ProcessCode, ProcessVersion);
+                throw new VALRELIOProcessRepositoryEngineException(ProcessRepositoryEngineErrorCode.UPDATE_PROCESS_STATE_FAILED, ProcessCode, ProcessVersion);
             }
 
             return int.Parse(ver);
