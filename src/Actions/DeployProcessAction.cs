@@ -87,7 +87,7 @@ namespace VALRELIO.Workflow.ProcessRepositoryEngines.Actions
                 }
                 else u = u + (u == "" ? "" : ", ") + string.Format("{0}={1}", f0.Key, ":" + f0.Key);
 
-                object value = obj.GetAttributeObject(f0.Key.ToString());
+                object value = obj.GetAttributeObject(f0.Key);
                 DataParameter p = DoCreateParameter(f0.Key, value);
                 ps[n] = p;
                 n++;
